@@ -1,0 +1,21 @@
+using System.Drawing;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using Core;
+using Point = System.Windows.Point;
+
+
+namespace Core.GUI
+{
+    /// <summary>
+    /// Interaction logic for T31_1_Keyboard.xaml
+    /// </summary>
+    public partial class T31_1_Keyboard : Window
+    {
+        public T31_1_Keyboard()
+        {
+            InitializeComponent();
+        }
+    }
+}

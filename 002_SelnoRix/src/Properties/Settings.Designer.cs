@@ -1,0 +1,43 @@
+namespace SelnoRix.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.4.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public bool TelemetryEnabled {
+            get {
+                return ((bool)(this["TelemetryEnabled"]));
+            }
+        }
+        
+        [global::System.Configuration.DefaultSettingValueAttribute("Warning")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        public global::System.Diagnostics.SourceLevels WPFTraceLoggingLevel {
+            get {
+                return ((global::System.Diagnostics.SourceLevels)(this["WPFTraceLoggingLevel"]));
+            }
+        }
+        
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public bool DefaultTraceLoggingEnabled {
+            get {
+                return ((bool)(this["DefaultTraceLoggingEnabled"]));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Capture.BuildInfo
+{
+    public static class Product
+    {
+        public const string Name = "Capture";
+    }
+}
