@@ -8,8 +8,6 @@
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
-using Core.BusinessLogic;
-using Core.BusinessLogic.Configuration;
 
 namespace Licensing
 {

@@ -3,11 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using licence.Dialogs;
-using licence.Providers;
-using Contract.InputFramework;
-using Contract.InputFramework.Enums;
-using Contract.InputFramework.Interfaces;
 using InputFramework.MultiUserControls.Utilities;
 
 namespace Licensing

@@ -10,21 +10,11 @@ namespace Licensing
     using System.Threading.Tasks;
     using System.Xml.Serialization;
     using LicProtector;
-    using BrainstormLicense;
-    using DesktopBundleLicense;
-    using CoreLicense;
-    using WriteLicense;
     using System.Net;
-    using WallEditionLicense;
-    using DisplayEditionLicense;
-    using SketchLicense;
-    using CaptureLicense;
 
-    using WallEdition;
     using Microsoft.Win32;
     using System.Runtime.Serialization;
     using System.Reflection.Emit;
-    using Telemetry;
 
     [System.Reflection.ObfuscationAttribute(Exclude = false, Feature = "preset(normal)")]
     public static class GalroTixLicense
@@ -498,7 +488,7 @@ namespace Licensing
             var vendorKey = "galrotix";
             try
             {
-                var installPath = Registry.LocalMachine.GetValue($@"Software\{vendorKey}\{applicationKey}\Path") as string;
+                var installPath = Registry.GetValue($@"HKEY_LOCAL_MACHINE\Software\{vendorKey}\{applicationKey}", "Path", null) as string;
                 if (!String.IsNullOrWhiteSpace(installPath) && Directory.Exists(installPath))
                 {
                     return installPath;

@@ -29,6 +29,8 @@ namespace Licensing
     {
         OK,
         NoLicenseApplicable,
-        InvalidLicense
+        InvalidLicense,
+        RetryWithGUIDialog,
+        RetryWithoutGUIDialog
     }
 }

@@ -241,7 +241,7 @@ namespace Licensing
             {
                string sv = "";
                LPStatusEXE410 ls = lic.ValidateEx( module, "", true, ref sv );
-               if( (ls == LPStatusEXE410.lpLicTampered) || (ls == LPStatusEXE410.lpLicenseExpired) )
+               if( (ls == LPStatusEXE410.lpLicTampered) || (ls == LPStatusEXE410.lpLicenceExpired) )
                {
                   if( lic.GetVerificationOfModule( module ) == 2 ) // 2 <-> module has been activated but not verified offline
                      needsReactivation = true;

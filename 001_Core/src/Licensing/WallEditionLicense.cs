@@ -11,7 +11,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Controls;
-using Ar.Core.Localization;
 
 namespace Licensing
 {

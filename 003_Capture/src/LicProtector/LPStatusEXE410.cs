@@ -6,6 +6,7 @@ namespace LicProtector
     public enum LPStatusEXE410
     {
         lpLicencePassed = 0,
+        lpStatusOK = 0,
         lpLicenceDemoMode = 1,     
         lpLicFileNotRegistered = 2,
         lpLicenceExpired = 16,
