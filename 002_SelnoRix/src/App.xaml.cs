@@ -8,7 +8,7 @@ using System.Windows;
 using InputFramework.MultiUserControls.Utilities;
 using JetBrains.Annotations;
 using Telemetry;
-using Telemetry.Config;
+using static Telemetry.Config;
 
 namespace SelnoRix
 {
@@ -22,8 +22,8 @@ namespace SelnoRix
 
 		public App()
 		{
-			TraceLoggingHelper.Instance.WPFTraceLevel = Properties.Settings.Default.WPFTraceLoggingLevel;
-			TraceLoggingHelper.Instance.DefaultTracingEnabled = Properties.Settings.Default.DefaultTraceLoggingEnabled;
+			TraceLoggingHelper.Instance.WPFTraceLevel = SelnoRix.Properties.Settings.Default.WPFTraceLoggingLevel;
+			TraceLoggingHelper.Instance.DefaultTracingEnabled = SelnoRix.Properties.Settings.Default.DefaultTraceLoggingEnabled;
 			TraceLoggingHelper.Start(LogDir);
 			Startup += OnAppStartup;
 		}
@@ -35,7 +35,7 @@ namespace SelnoRix
 			// initialising.
 			await TelemetryHelper.Init(
 				AppId,
-				Properties.Settings.Default.TelemetryEnabled,
+				SelnoRix.Properties.Settings.Default.TelemetryEnabled,
 				LogDir);
 		}
 	}

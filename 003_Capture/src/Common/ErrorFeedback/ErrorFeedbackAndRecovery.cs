@@ -167,8 +167,8 @@ namespace Common.ErrorFeedback
                         exceptionReport = $"Failed to generate exception report from unhandled exception because of other exception: {reportGenerationException}";
                         exceptionReport += Environment.NewLine + Environment.NewLine;
 
-                        // Can not completely rule out that {info.MainException} causes an exception as well, since it is also used in the above code and it got farther. But this way we can be damn sure nothing happens.
-                        exceptionReport += "Original unhandled exception: {info.MainException}";
+                        // Can not completely rule out that {info.MainException} causes an exception as well, since it is also used in the above code and it got farther. Should it throw, the outer catch ends the process through FailFast.
+                        exceptionReport += $"Original unhandled exception: {info.MainException}";
                     }
 
                     // Save error report
@@ -227,19 +227,13 @@ namespace Common.ErrorFeedback
                     // Show crash dialog and wait for response
                     if (!AutoRestartWithoutDialog)
                     {
-                        var dialog = new ErrorReporting.CrashDialog();
-                        dialog.ReportText = exceptionReport;
-                        dialog.ApplicationName = info.AppName;
-                        dialog.ReceiverName = "galrotix";
-                        // The handler reads UserComments when the event fires and sends while the
-                        // dialog is still open; sending does not affect the restart choice.
-                        dialog.SendReport += delegate { SendAndClearAllDiagnosticsData(exceptionReport, subject, dialog.UserComments, diagnosticsFiles); };
+                        var showDialog = CreateCrashDialog(exceptionReport, subject, info.AppName, diagnosticsFiles);
 
                         // There could be another OutOfMemoryException thrown, when there is not sufficient memory to restart the application or even show the dialog.
                         try
                         {
                             // A true result restarts with recovery; false exits with code 1.
-                            bool? restart = dialog.ShowDialog();
+                            bool? restart = showDialog();
                             if (restart.Value)
                             {
                                 _isExiting = true;
@@ -299,6 +293,22 @@ namespace Common.ErrorFeedback
                     Environment.FailFast("Application crash: " + newException);
                 }
             }
+        }
+
+        /// <summary>
+        /// Kept out of HandleCrash, so that logging a crash loads no WPF type.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        Func<bool?> CreateCrashDialog(string exceptionReport, string subject, string appName, List<string> diagnosticsFiles)
+        {
+            var dialog = new ErrorReporting.CrashDialog();
+            dialog.ReportText = exceptionReport;
+            dialog.ApplicationName = appName;
+            dialog.ReceiverName = "galrotix";
+            // The handler reads UserComments when the event fires and sends while the
+            // dialog is still open; sending does not affect the restart choice.
+            dialog.SendReport += delegate { SendAndClearAllDiagnosticsData(exceptionReport, subject, dialog.UserComments, diagnosticsFiles); };
+            return dialog.ShowDialog;
         }
 
         /// <summary>
