@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Authentication;
+using Common.ErrorFeedback;
 
 using InputFramework.MultiUserControls;
 using InputFramework.MultiUserControls.Controls.Update;
@@ -52,13 +52,13 @@ namespace Capture
     /// <summary>
     /// This class handles exceptions for Capture.
     /// </summary>
-    private readonly UnhandledExceptionRecovery _exceptionReporter = new UnhandledExceptionRecovery(LogDir);
+    private readonly ErrorFeedbackAndRecovery _exceptionReporter = new ErrorFeedbackAndRecovery(LogDir);
     
     /// <summary>
     /// This is the manager that handles exceptions.
     /// </summary>
     // ReSharper disable once UnusedMember.Global
-    internal UnhandledExceptionRecovery ErrorAndRecoveryManager => _exceptionReporter;
+    internal ErrorFeedbackAndRecovery ErrorAndRecoveryManager => _exceptionReporter;
 
     /// <summary>
     /// Identifies this instance of the Capture application.

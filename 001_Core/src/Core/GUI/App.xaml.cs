@@ -1,4 +1,5 @@
 using InputFramework.MultiUserControls.Controls.Update;
+using Common.ErrorFeedback;
 using Licensing;
 using System;
 using System.Configuration;
@@ -113,7 +114,7 @@ namespace Core.GUI
 
     private static readonly string LogDir = InputFramework.MultiUserControls.Utilities.TraceLoggingHelper.GetLogDir("Central");
 
-    private readonly UnhandledExceptionRecovery _exceptionReporter = new UnhandledExceptionRecovery(LogDir);
+    private readonly ErrorFeedbackAndRecovery _exceptionReporter = new ErrorFeedbackAndRecovery(LogDir);
     private static string _configDirectory = null;
 
     #endregion Members and Properties
@@ -345,7 +346,7 @@ namespace Core.GUI
         // This decides what parts of this soft- and hardware are usable for this instance of the application.
         // Note: "GalroTixLicense.IsObfuscatedAndLocked" indicates whether this program is a fixed binary
         // or the Visual Studio debug session.
-        if ((!GalroTixLicense.IsObfuscatedAndLocked) || GalroTixLicense.CheckLicense(GalroTixApplications.Core, false) == CheckLicenseResult.Success)
+        if ((!GalroTixLicense.IsObfuscatedAndLocked) || GalroTixLicense.CheckLicense(GalroTixApplications.Core, false) == CheckLicenseResults.OK)
         {
           Trace.TraceInformation("License check OK");
           // Everything is fine.

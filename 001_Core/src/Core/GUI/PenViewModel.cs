@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 
-using InputFramework.Multitouch;
 using InputFramework.MultiUserControls.Utilities;
 using mil.PointDeviceServiceLib.Anoto;
 using mil.PointDeviceServiceLib.Interface;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
+using Core.GUI;
 using InputFramework.MultiUserControls.Utilities;
 using Licensing;
 using Localization;
@@ -25,7 +26,7 @@ namespace Capture.AppMenu
         public OptionsViewModel(bool isWallMode)
         {
             IsWallMode = isWallMode;
-            ResetToDefault = new DelegateCommand(p => TryReset(), p => true);
+            ResetToDefault = new RelayCommand(p => TryReset(), p => true);
 
             GalroTixLicense.Config.EnabledWindowModesChanged += (_, __) => OnPropertyChanged(nameof(CanUseWallWindow));
         }
@@ -72,11 +73,11 @@ namespace Capture.AppMenu
             }
         }
 
-        public DelegateCommand SetPageAspectPreset { get; private set; }
+        public RelayCommand SetPageAspectPreset { get; private set; }
 
-        public DelegateCommand ResetToDefault { get; private set; }
+        public RelayCommand ResetToDefault { get; private set; }
 
-        public DelegateCommand SetProtocolHandler { get; }
+        public RelayCommand SetProtocolHandler { get; }
 
         public List<CultureEntry> AvailableLanguages => LocalizationSettings.AvailableUiCultures;
 
