@@ -37,12 +37,13 @@ namespace mil.PointDeviceServiceLib
 
         public event EventHandler<ProcessedEventArgs> EventProcessed;
 
-        public bool IsMouseEmulationEnabled { get; set; }
-        public bool EmulateRightMouseButton { get; set; }
+        // Starting values: mouse emulation and right click on, 2 px tolerance, 1000 ms hold time.
+        public bool IsMouseEmulationEnabled { get; set; } = true;
+        public bool EmulateRightMouseButton { get; set; } = true;
         public bool UseTouchEmulation { get; set; }
         public bool AllowMultiDeviceMouseEmulation { get; set; }
-        public double RightMouseTolerance { get; set; }
-        public TimeSpan RightMouseButtonEmulationTimeout { get; set; }
+        public double RightMouseTolerance { get; set; } = 2;
+        public TimeSpan RightMouseButtonEmulationTimeout { get; set; } = TimeSpan.FromMilliseconds(1000);
         public bool HasRestrictedNumberOfDevices { get; set; }
         public bool SupportOffscreenEvents { get; set; }
         public bool IsStarted { get; private set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Input;
 using Core.GUI;
@@ -73,6 +74,24 @@ namespace Jalnezo.Tests
         }
 
         [Fact]
+        public void ProviderProxy_WithAnUnreadableCalibrationFile_ReportsACOMException()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                foreach (string calibration in new[] { "<Calibration><Area", "<Calibration><Area PageAddress=\"1.2.3.4\" X=\"0\"/></Calibration>" })
+                {
+                    File.WriteAllText(path, calibration);
+                    Assert.Contains(path, Assert.Throws<COMException>(() => new AnotoPointDeviceProviderProxy(new PointDeviceManager(null), path)).Message);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void PenViewModel_AsksForFeedback_WhileActiveWithLowBatteryOrWaitingForRightClick_AndWhileDisconnected()
         {
             var pen = new PenViewModel { PenSerial = "AJX-123-456", IsConnected = true };
@@ -103,13 +122,13 @@ namespace Jalnezo.Tests
         }
 
         [Fact]
-        public void EventRecorderViewModel_RecordSaveClearLoad_GivesBackTheRecordedEvents()
+        public void EventRecorderViewModel_RecordSaveClearLoadRelease_GivesBackTheRecordedEvents()
         {
             var manager = new PointDeviceManager(null);
             var recorder = new EventRecorderViewModel(manager.Recorder);
-            Run(recorder.Rec);
+            Run(recorder.Rec, true);
             Replay(manager, Stroke(7, 0, 2, 10), 1);
-            Run(recorder.Rec);
+            Run(recorder.Rec, false);
             var recorded = manager.Recorder.Events.Select(e => (e.DeviceID, e.EventType, e.X, e.Y)).ToList();
             string path = Path.GetTempFileName();
             try
@@ -118,6 +137,8 @@ namespace Jalnezo.Tests
                 Run(recorder.Clear);
                 Assert.Empty(manager.Recorder.Events);
                 Run(recorder.Load, path);
+                // Rec stayed pressed through Save and Load: releasing it keeps the recording.
+                Run(recorder.Rec, false);
             }
             finally
             {

@@ -5,9 +5,12 @@
 //   <Area PageAddress="1582.22.0.100" X="0" Y="0" Width="8000" Height="4500"
 //         ScreenX="0" ScreenY="0" ScreenWidth="1920" ScreenHeight="1080" />
 // </Calibration>
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace mil.conoto
@@ -16,9 +19,17 @@ namespace mil.conoto
     {
         public List<ConotoElement> Areas { get; private set; } = new List<ConotoElement>();
 
+        /// <summary>An unreadable file is reported as a COMException, as the pen device service reports its failures.</summary>
         public void LoadConfigFile(string path)
         {
-            Areas = XDocument.Load(path).Root.Elements("Area").Select(a => new ConotoElement(a)).ToList();
+            try
+            {
+                Areas = XDocument.Load(path).Root.Elements("Area").Select(a => new ConotoElement(a)).ToList();
+            }
+            catch (Exception e) when (e is XmlException || e is ArgumentNullException || e is FormatException)
+            {
+                throw new COMException("Cannot read the calibration file '" + path + "': " + e.Message, e);
+            }
         }
     }
 

@@ -1,6 +1,7 @@
 /*
- * The event recorder's commands over the pen device manager's EventRecorder: Rec starts a new
- * recording or ends the running one, Play replays the recording, Stop ends recording and replay,
+ * The event recorder's commands over the pen device manager's EventRecorder: Rec, with the toggle's
+ * state as parameter, starts a new recording when pressed (true) and ends the running one when
+ * released, Play replays the recording, Stop ends recording and replay,
  * Clear empties the recording. Save writes it to core-event-recording.txt in the user's documents
  * and tells the path; Load reads the file whose path the user pastes into SimpleFileLoadDialog.
  * Save and Load use a path given as command parameter instead. File errors are shown, not thrown.
@@ -23,13 +24,13 @@ namespace Core.GUI
             mRecorder = recorder;
             Rec = new RelayCommand(p =>
             {
-                if (mRecorder.IsRecording)
-                {
-                    mRecorder.Stop();
-                }
-                else
+                if (p is true)
                 {
                     mRecorder.StartRecording();
+                }
+                else if (mRecorder.IsRecording)
+                {
+                    mRecorder.Stop();
                 }
             });
             Play = new RelayCommand(p => mRecorder.Play());

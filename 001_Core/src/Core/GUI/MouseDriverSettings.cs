@@ -1,7 +1,8 @@
 /*
  * The options CoreGuiViewModel keeps in mouseDriverSettings.xml (XmlSerializer). A file without an
- * element, or no file, gives the defaults below. The UDP receiver and the TUIO server address this
- * machine unless the file names other hosts.
+ * element gives the defaults below; with no file, or a broken one, the options keep the pen device
+ * service's starting values, which these defaults repeat. The UDP receiver and the TUIO server
+ * address this machine unless the file names other hosts.
  */
 namespace Core.GUI
 {
