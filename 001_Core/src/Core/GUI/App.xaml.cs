@@ -195,6 +195,10 @@ namespace Core.GUI
           // Service has not been installed:
           Trace.TraceWarning("Service was not found or is not accessible");
         }
+        finally
+        {
+          serviceController.Dispose();
+        }
       }
 
       if (Environment.GetCommandLineArgs().Contains("-runAsCurrentUser"))
@@ -370,7 +374,15 @@ namespace Core.GUI
 
     private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
-      _runOnceMutex?.ReleaseMutex();
+      try
+      {
+        _runOnceMutex?.ReleaseMutex();
+        _runOnceMutex = null;
+      }
+      catch (ApplicationException)
+      {
+        // Only the UI thread owns the mutex; it is released when that thread ends.
+      }
 
       if (_exceptionReporter.IsExiting)
       {

@@ -12,10 +12,10 @@ namespace Core.GUI
 		{
 			double sizeWithoutBorders = (double)value;
 			double borderWidth;
-			if (double.TryParse((string)parameter, out borderWidth))
+			if (double.TryParse((string)parameter, NumberStyles.Float, CultureInfo.InvariantCulture, out borderWidth))
 			{
 				sizeWithoutBorders = sizeWithoutBorders + borderWidth;
-				return sizeWithoutBorders.ToString();
+				return sizeWithoutBorders.ToString(culture);
 			}
 			else
 			{

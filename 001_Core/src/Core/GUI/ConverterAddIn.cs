@@ -53,16 +53,18 @@ namespace Core.GUI
             string valueToCompare = parameter as string;
             if (valueToCompare != null) {
                 string op = "==";
+                int opLength = 0;
                 foreach(string str in operators) {
                     if(valueToCompare.IndexOf(str) != -1) {
                         op = str;
+                        opLength = str.Length;
                         break;
                     }
                 }
 
                 int valueToCompareInt = 0;
-                if(op.Length < valueToCompare.Length)
-                    valueToCompareInt = int.Parse(valueToCompare.Substring(op.Length));
+                if(opLength < valueToCompare.Length)
+                    valueToCompareInt = int.Parse(valueToCompare.Substring(opLength));
 
                 switch(op) {
                     case "==":

@@ -689,10 +689,12 @@ namespace Core.GUI {
             System.Drawing.Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
             ScreenGeometry fullScreenArea = new ScreenGeometry(bounds.Left, bounds.Top, bounds.Width, bounds.Height);
             foreach (var screen in System.Windows.Forms.Screen.AllScreens) {
+                int right = Math.Max(fullScreenArea.X + fullScreenArea.Width, screen.Bounds.Right);
+                int bottom = Math.Max(fullScreenArea.Y + fullScreenArea.Height, screen.Bounds.Bottom);
                 fullScreenArea.X = Math.Min(fullScreenArea.X, screen.Bounds.X);
                 fullScreenArea.Y = Math.Min(fullScreenArea.Y, screen.Bounds.Y);
-                fullScreenArea.Width = Math.Max(fullScreenArea.Width, screen.Bounds.Right - fullScreenArea.X);
-                fullScreenArea.Height = Math.Max(fullScreenArea.Height, screen.Bounds.Bottom - fullScreenArea.Y);
+                fullScreenArea.Width = right - fullScreenArea.X;
+                fullScreenArea.Height = bottom - fullScreenArea.Y;
             }
 
             TUIOServer tuioListener = new TUIOServer(mSettings.TUIOHost, mSettings.TUIOPort);
@@ -803,8 +805,10 @@ namespace Core.GUI {
                 DoHideMainGui();
                 IsCalibrating = true;
                 controller.Start(OnCalibrationProcessFinished);
-            } catch (Exception ) {
+            } catch (Exception e) {
+                IsCalibrating = false;
                 DoShowMainGui();
+                MessageBox.Show("Could not start the screen calibration: " + e.Message, "Jalnezo Central: Calibration error", MessageBoxButton.OK, MessageBoxImage.Error);
                 if (CanStart())
                     DoStart();
             }

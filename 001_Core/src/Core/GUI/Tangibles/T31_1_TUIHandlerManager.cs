@@ -34,9 +34,8 @@ namespace Core.GUI.Tangibles
                     if (e.UpIdentifier != null && mIdentfierList.ContainsKey(e.UpIdentifier))
                     {
                         mIdentfierList[e.UpIdentifier].OnPenUp(e.PointDevice);
-                        mPenCursor.Visibility = Visibility.Hidden;
                     }
-
+                    mPenCursor.Visibility = Visibility.Hidden;
                     break;
                 case TUIPointEventType.Down:
                     if (e.DownIdentifier != null && mIdentfierList.ContainsKey(e.DownIdentifier))
@@ -65,6 +64,7 @@ namespace Core.GUI.Tangibles
                     {
                         mIdentfierList[e.DownIdentifier].OnPenUpOutside(e.PointDevice);
                     }
+                    mPenCursor.Visibility = Visibility.Hidden;
                     break;
 
             }
