@@ -28,7 +28,7 @@ namespace Capture
           HideSplashContent = true;
         }
       }
-      catch (IOException)
+      catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
       {
         // Cannot access the splash screen directory - use the default.
       }

@@ -31,7 +31,7 @@ namespace Capture.AppMenu
             GalroTixLicense.Config.EnabledWindowModesChanged += (_, __) => OnPropertyChanged(nameof(CanUseWallWindow));
         }
 
-        public bool CanSwitchLanguages => AvailableLanguages.Count > 3;
+        public bool CanSwitchLanguages => AvailableLanguages.Count > 1;
 
         public bool IsTelemetryAvailable => TelemetryHelper.IsTelemetryAvailable;
 

@@ -23,8 +23,10 @@ namespace Capture.ViewModel
                 InitializeInputs();
                 CaptureCardFound = true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Trace.TraceError($@"Initializing the inputs failed: {e}");
+                ClearInputs();
                 CaptureCardFound = false;
             }
         }

@@ -559,7 +559,8 @@ namespace Common.ErrorFeedback
                 };
                 
                 // Disposing the message also disposes its attachments, releasing the file handles
-                // before the caller deletes the files.
+                // before the caller deletes the files; disposing the client closes its connection.
+                using (smtp)
                 using (System.Net.Mail.MailMessage msg = message)
                 {
                     if (storedDiagnosticFiles != null)
