@@ -137,7 +137,7 @@ namespace Core.GUI
       TraceLoggingHelper.Instance.WPFTraceLevel = Settings.Default.WPFTraceLoggingLevel;
       TraceLoggingHelper.Instance.DefaultTracingEnabled = Settings.Default.DefaultTraceLoggingEnabled;
       TraceLoggingHelper.Start(LogDir);
-      Trace.TraceInformation("Starting up 3.11.160-a2b346ea0-master");
+      Trace.TraceInformation("Starting up " + BuildInfo.BuildVersion.Build);
 
       Startup += async (s, a) => { await OnInternalStartUp(s, a); };
     }

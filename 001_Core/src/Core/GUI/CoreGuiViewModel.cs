@@ -169,13 +169,12 @@ namespace Core.GUI {
             String message = "";
             try {
                 if (!Directory.Exists(ConfigDirectory)) {
-                    bool modified;
-                    SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+                    SecurityIdentifier builtinUsers = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                     var info = Directory.CreateDirectory(ConfigDirectory);
-                    var fullControlSecurity = info.GetAccessControl();
-                    var accessRule = new FileSystemAccessRule(everyone, FileSystemRights.Modify, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow);
-                    fullControlSecurity.ModifyAccessRule(AccessControlModification.Add, accessRule, out modified);
-                    info.SetAccessControl(fullControlSecurity);
+                    var directorySecurity = info.GetAccessControl();
+                    var accessRule = new FileSystemAccessRule(builtinUsers, FileSystemRights.Modify, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow);
+                    directorySecurity.ModifyAccessRule(AccessControlModification.Add, accessRule, out _);
+                    info.SetAccessControl(directorySecurity);
                 }
 
                 using ( StreamWriter test = File.CreateText(ConfigDirectory + Path.DirectorySeparatorChar + "test.txt"))
@@ -662,8 +661,8 @@ namespace Core.GUI {
             mAnotoProvider.PenRawDrag += new PenRawEventDrag(OnAnotoPenManager_PenDrag);
             mAnotoProvider.PenBatteryWarning += new LowBatteryEvent(OnAnotoPenManager_PenBatteryWarning);
 
-            mPointDeviceManager.EventProcessed += OnAnotoProvider_EventProcessed;
-            mPointDeviceManager.MouseEmulator.RightMouseEmulationStarted += OnMouseEmulatorr_RightMouseEmulationStarted;
+            mPointDeviceManager.EventProcessed += OnPointDeviceManager_EventProcessed;
+            mPointDeviceManager.MouseEmulator.RightMouseEmulationStarted += OnMouseEmulator_RightMouseEmulationStarted;
             mPointDeviceManager.MouseEmulator.RightMouseEmulationEmitted += OnMouseEmulator_RightMouseEmulationEmitted;
             mPointDeviceManager.MouseEmulator.RightMouseEmulationCanceled += OnMouseEmulator_RightMouseEmulationCanceled;
             mPointDeviceManager.MouseEmulator.MouseMove += OnMouseEmulator_MouseMove;
@@ -1088,12 +1087,12 @@ namespace Core.GUI {
 
         }
 
-        private void CheckClassicRestriction(PenViewModel pm) {
+        private void CheckClassicRestriction(PenViewModel pvm) {
             if (!mLicenseConfiguration.IsPro) {
-                pm.IsDisabled = Pens.Count(model => model.IsConnected == true) > mClassicModeDeviceRestriction;
-                if (!pm.IsDisabled) {
+                pvm.IsDisabled = Pens.Count(model => model.IsConnected == true) > mClassicModeDeviceRestriction;
+                if (!pvm.IsDisabled) {
                     /// Allow device and deliver input
-                    mPointDeviceManager.AllowedDevices.Add(pm.PenId);
+                    mPointDeviceManager.AllowedDevices.Add(pvm.PenId);
                 } else {
                     this.RaiseMaxNumberOfDevicesReached();
                 }
@@ -1111,14 +1110,12 @@ namespace Core.GUI {
         private void OnAnotoPenManager_PenDisconnect(IAnotoPointDeviceProvider source, long penAddress, string penSerialNumber, string PenType, ulong time) {
 
             Dispatcher.Invoke(new Action<long>(delegate (long penid) {
-                PenViewModel pm = null;
-
-                pm = Pens.Find(penid);
-                if (pm != null) {
-                    pm.IsConnected = false;
-                    pm.IsActive = false;
+                PenViewModel pvm = Pens.Find(penid);
+                if (pvm != null) {
+                    pvm.IsConnected = false;
+                    pvm.IsActive = false;
                     /// Deny device events
-                    mPointDeviceManager.AllowedDevices.Remove(pm.PenId);
+                    mPointDeviceManager.AllowedDevices.Remove(pvm.PenId);
                     SortedPens.Refresh();
                 }
             }), penAddress);
@@ -1129,11 +1126,11 @@ namespace Core.GUI {
             NativeMethods.ResetDisplayIdleTimer();
 
             Dispatcher.BeginInvoke(new Action<long>(delegate (long penid) {
-                PenViewModel pm = Pens.Find(penid);
-                if (pm != null) {
-                    pm.IsActive = true;
+                PenViewModel pvm = Pens.Find(penid);
+                if (pvm != null) {
+                    pvm.IsActive = true;
                     if (args.IsInCalibratedArea) {
-                        pm.UpdatePosition(args.CalibratedPoint.Point);
+                        pvm.UpdatePosition(args.CalibratedPoint.Point);
                     }
                 }
             }), args.PenId);
@@ -1149,9 +1146,9 @@ namespace Core.GUI {
         private void OnAnotoPenManager_PenUp(IAnotoPointDeviceProvider source, TrackingEventArgs args) {
 
             Dispatcher.BeginInvoke(new Action(() => {
-                PenViewModel pm = Pens.Find(args);
-                if (pm != null) {
-                    pm.IsActive = false;
+                PenViewModel pvm = Pens.Find(args);
+                if (pvm != null) {
+                    pvm.IsActive = false;
                 }
             }));
 
@@ -1177,9 +1174,9 @@ namespace Core.GUI {
         /// </summary>
         /// <param name="args"></param>
         private void OnAnotoPenManager_PenDrag_InUIThread(TrackingEventArgs args) {
-            PenViewModel pm = Pens.Find(args);
-            if ((pm != null) && args.IsInCalibratedArea) {
-                pm.UpdatePosition(args.CalibratedPoint.Point);
+            PenViewModel pvm = Pens.Find(args);
+            if ((pvm != null) && args.IsInCalibratedArea) {
+                pvm.UpdatePosition(args.CalibratedPoint.Point);
             }
 
             if (IsTangibleMenuEnabled && IsTangibleModuleAvailable) {
@@ -1211,31 +1208,31 @@ namespace Core.GUI {
 
         private void OnAnotoPenManager_PenBatteryWarning(IAnotoPointDeviceProvider source, long penAddress, string penSerial, string PenType, ulong time, bool critical) {
             Dispatcher.Invoke(new Action(() => {
-                PenViewModel pm = Pens.Find(penAddress);
-                if (pm != null) {
-                    pm.LowBattery = true;
+                PenViewModel pvm = Pens.Find(penAddress);
+                if (pvm != null) {
+                    pvm.LowBattery = true;
                 }
 
             }));
         }
 
-        private void OnAnotoProvider_EventProcessed(object sender, ProcessedEventArgs e) {
+        private void OnPointDeviceManager_EventProcessed(object sender, ProcessedEventArgs e) {
             // mouse was disabled by pen off mouse event...
             if (!e.HasEmulatedMouse && e.RegisteredWindowUsed == IntPtr.Zero && IsMouseEnabled == true && e.PointEvent.EventType == pm.PointEventType.Down) {
                 Dispatcher.Invoke(new Action(() => {
-                    PenViewModel pm = Pens.Find(e.PointEvent);
-                    if (pm != null) {
-                        pm.CannotEmulateMouse = true;
+                    PenViewModel pvm = Pens.Find(e.PointEvent);
+                    if (pvm != null) {
+                        pvm.CannotEmulateMouse = true;
                     }
                 }));
             }
             // reset debug state
             else if (e.PointEvent.EventType == pm.PointEventType.Up) {
                 Dispatcher.Invoke(new Action(() => {
-                    PenViewModel pm = Pens.Find(e.PointEvent);
-                    if (pm != null) {
-                        pm.CannotEmulateMouse = false;
-                        pm.RightMouseIsPressed = false;
+                    PenViewModel pvm = Pens.Find(e.PointEvent);
+                    if (pvm != null) {
+                        pvm.CannotEmulateMouse = false;
+                        pvm.RightMouseIsPressed = false;
                     }
                 }));
             }
@@ -1260,7 +1257,7 @@ namespace Core.GUI {
             }), args.DeviceId);
         }
 
-        private void OnMouseEmulatorr_RightMouseEmulationStarted(object sender, MouseEmulationEventArgs args) {
+        private void OnMouseEmulator_RightMouseEmulationStarted(object sender, MouseEmulationEventArgs args) {
             Dispatcher.BeginInvoke(new Action<long>((long id) => {
                 PenViewModel pvm = Pens.Find(id);
                 if (pvm != null) {

@@ -70,7 +70,7 @@ namespace Core.GUI
     /// <param name="message">Control command.</param>
     public static void SendCoreControlMessage(CoreControlMessages message)
     {
-      NativeMethods.SendNotifyMessageMessage(NativeMethods.WM_CORE_CONTROL, (IntPtr)(int)message, (IntPtr)0);
+      NativeMethods.BroadcastNotifyMessage(NativeMethods.WM_CORE_CONTROL, (IntPtr)(int)message, (IntPtr)0);
     }
 
     #endregion Constructor & Methods

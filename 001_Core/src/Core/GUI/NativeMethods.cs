@@ -30,7 +30,7 @@ namespace Core.GUI
         /// <summary>
         /// Posts the message to all top-level windows without waiting for them.
         /// </summary>
-        internal static void SendNotifyMessageMessage(int msg, IntPtr wParam, IntPtr lParam)
+        internal static void BroadcastNotifyMessage(int msg, IntPtr wParam, IntPtr lParam)
         {
             if (!SendNotifyMessage(HWND_BROADCAST, msg, wParam, lParam))
             {

@@ -26,8 +26,7 @@ namespace Core.GUI
         {
             eventsPerSecond = 0;
             areEnoughSamples = false;
-            var queue = new UpdateDurationsQueue();
-            if (_eventsPerSeconds.TryGetValue(penId, out queue))
+            if (_eventsPerSeconds.TryGetValue(penId, out var queue))
             {
                 eventsPerSecond = queue.EventsPerSecond;
                 areEnoughSamples = queue.GoodData;
@@ -154,8 +153,7 @@ namespace Core.GUI
                 // intervals.
                 while (_queue.Count > Size)
                 {
-                    double tmp;
-                    _queue.TryDequeue(out tmp);
+                    _queue.TryDequeue(out _);
                 }
             }
         }
