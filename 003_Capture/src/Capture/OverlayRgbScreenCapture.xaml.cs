@@ -290,7 +290,7 @@ namespace Capture
             point.Y = Math.Min(rect.Bottom, point.Y);
         }
 
-        private void OnClickEvent(object sender, RoutedEventArgs args)
+        private void OnCaptureSelectionItemsTouchUp(object sender, RoutedEventArgs args)
         {
             Button button = VisualHelper.GetFirstParentOfType((DependencyObject)args.OriginalSource, typeof(Button)) as Button;
 
@@ -396,7 +396,7 @@ namespace Capture
 
         private void CopyScreenShot(BitmapSource snapshot, Int32Rect selectionRectangle, DeviceUID device)
         {
-            bool snapshotAllied = selectionRectangle.Width == 0 || selectionRectangle.Height == 0;
+            bool isFullscreen = selectionRectangle.Width == 0 || selectionRectangle.Height == 0;
 
             if (snapshot == null)
                 return;
@@ -409,7 +409,7 @@ namespace Capture
             ClipboardData data = new ClipboardData { Device = device };
 
             BitmapSource copySnapshot = snapshot;
-            if (!snapshotAllied)
+            if (!isFullscreen)
             {
                 selectionRectangle.X = Math.Max(selectionRectangle.X, 0);
                 selectionRectangle.X = Math.Min(selectionRectangle.X, snapshot.PixelWidth - 1);

@@ -15,12 +15,12 @@ namespace Capture
     /// <returns>Image in byte form.</returns>
     public static byte [] BitmapSourceToArray( BitmapSource snapshot )
     {
-      BmpBitmapEncoder bbe = new BmpBitmapEncoder();
-      bbe.Frames.Add( BitmapFrame.Create( snapshot ) );
+      BmpBitmapEncoder encoder = new BmpBitmapEncoder();
+      encoder.Frames.Add( BitmapFrame.Create( snapshot ) );
 
-      MemoryStream ms = new MemoryStream();
-      bbe.Save( ms );
-      return ms.ToArray();
+      MemoryStream stream = new MemoryStream();
+      encoder.Save( stream );
+      return stream.ToArray();
     }
 
     /// <summary>
@@ -30,9 +30,9 @@ namespace Capture
     /// <returns>Bitmap.</returns>
     public static BitmapSource ArrayToBitmapSource( byte [] data )
     {
-      MemoryStream ms = new MemoryStream( data );
-      BmpBitmapDecoder bbd = new BmpBitmapDecoder( ms, BitmapCreateOptions.None, BitmapCacheOption.None );
-      return bbd.Frames[0];
+      MemoryStream stream = new MemoryStream( data );
+      BmpBitmapDecoder decoder = new BmpBitmapDecoder( stream, BitmapCreateOptions.None, BitmapCacheOption.None );
+      return decoder.Frames[0];
     }
   }
 }

@@ -138,7 +138,7 @@ namespace Common.ErrorFeedback
                 // afternoon of one day, get the same name and share one file through the appending
                 // writer.
                 string filename = string.Format(_logFilenameTemplate, DateTime.Now);
-                string errorSilentFilePath = _logDir + Path.DirectorySeparatorChar + filename;
+                string logFilePath = _logDir + Path.DirectorySeparatorChar + filename;
 
                 // Example: a crash 20 seconds after construction gives 20 s, which is not greater
                 // than the 30 s limit, so neither path relaunches the application.
@@ -183,7 +183,7 @@ namespace Common.ErrorFeedback
 
                         // Opened in append mode, so a report with a name already used is added to
                         // the end of that file.
-                        using (StreamWriter sw = new StreamWriter(errorSilentFilePath, true))
+                        using (StreamWriter sw = new StreamWriter(logFilePath, true))
                         {
                             sw.Write(exceptionReport);
                         }
@@ -368,12 +368,12 @@ namespace Common.ErrorFeedback
                         // the file needs to be in the client/recovery 
                         // directory. Otherwise the handler would break when
                         // the executable is simply clicked from somewhere else.
-                        string fullCrashFile = Path.GetFullPath(Path.GetDirectoryName(arg));
+                        string fullCrashFileDir = Path.GetFullPath(Path.GetDirectoryName(arg));
                         // Comparison is exact and case-sensitive after normalisation, so the file
                         // must lie directly in the log folder, not a subfolder, and a log folder
                         // given with a trailing separator never matches the directory name.
                         string fullCrashLogDir = Path.GetFullPath(_logDir);
-                        if (Object.Equals(fullCrashFile, fullCrashLogDir))
+                        if (Object.Equals(fullCrashFileDir, fullCrashLogDir))
                         {
                             return arg;
                         }
@@ -405,8 +405,8 @@ namespace Common.ErrorFeedback
                     // The name has no extension, so the report-extension search does not pick it
                     // up for crash mails; the millisecond part keeps two restarts from sharing a
                     // name.
-                    string randomFilename = DateTime.Now.ToString("recovery-yyyy-MMM-dd-HH-mm-ss-fff");
-                    recoveryFilename = Path.Combine(_logDir, randomFilename);
+                    string timestampFilename = DateTime.Now.ToString("recovery-yyyy-MMM-dd-HH-mm-ss-fff");
+                    recoveryFilename = Path.Combine(_logDir, timestampFilename);
 
                     // FileMode.Create truncates any existing file; an exception from the host
                     // callback drops the recovery argument, but the relaunch still happens.
@@ -538,7 +538,6 @@ namespace Common.ErrorFeedback
 
                 string from = "bugreport-sender@galrotix.example";
                 string password = "<SMTP_PASSWORD>";
-                string recipient = ReportEmailDestination;
 
                 System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
 
@@ -552,7 +551,7 @@ namespace Common.ErrorFeedback
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = new System.Net.NetworkCredential(from, password);
 
-                System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, recipient)
+                System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, ReportEmailDestination)
                 {
                     Subject = subject,
                     Body = "User Comments: \r\n" + userComments + "\r\n\r\n" + exceptionReport 
@@ -561,7 +560,7 @@ namespace Common.ErrorFeedback
                 // Disposing the message also disposes its attachments, releasing the file handles
                 // before the caller deletes the files; disposing the client closes its connection.
                 using (smtp)
-                using (System.Net.Mail.MailMessage msg = message)
+                using (message)
                 {
                     if (storedDiagnosticFiles != null)
                     {
@@ -569,12 +568,12 @@ namespace Common.ErrorFeedback
                         {
                             // A file that has vanished or cannot be read throws here; the whole
                             // send then returns false and nothing is deleted.
-                            msg.Attachments.Add(new System.Net.Mail.Attachment(filename));
+                            message.Attachments.Add(new System.Net.Mail.Attachment(filename));
                         }
                     }
 
                     // Synchronous
-                    smtp.Send(msg);
+                    smtp.Send(message);
                 }
             }
             catch (Exception ex)

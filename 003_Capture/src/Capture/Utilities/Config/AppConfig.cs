@@ -18,7 +18,7 @@ namespace Capture.Utilities.Config
 
         public CaptureConfig Capture => _captureConfig;
 
-        private AppConfig(bool something)
+        private AppConfig(bool load)
         {
             var conf = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
