@@ -246,12 +246,12 @@ namespace SelnoRix
 			// starts here.
 			var lastUpdate = DateTime.UtcNow;
 			var installer = await packageVersion.DownloadAsync(
-				p =>
+				progress =>
 				{
 					if (DateTime.UtcNow - lastUpdate >= TimeSpan.FromMilliseconds(500))
 					{
 						// N0 shows the percentage with no decimal places.
-						Message = string.Format("Downloading ({0:N0})", p.ProgressPercentage);
+						Message = string.Format("Downloading ({0:N0})", progress.ProgressPercentage);
 						lastUpdate = DateTime.UtcNow;
 					}
 					return false;

@@ -219,16 +219,16 @@ namespace Core.GUI
             : this(time, penSerial, type, penType, providerType)
         {
             PageAddress = page;
-            X = x.ToString() ?? "";
-            Y = y.ToString() ?? "";
-            RawX = rawX.ToString() ?? "";
-            RawY = rawY.ToString() ?? "";
+            X = x.ToString();
+            Y = y.ToString();
+            RawX = rawX.ToString();
+            RawY = rawY.ToString();
         }
 
         public AnotoPenData(ulong time, string penSerial, PenDataType type, string penType, string page, int x, int y, long rawX, long rawY, int force, string providerType)
             : this(time, penSerial, type, penType, page, x, y, rawX, rawY, providerType)
         {
-            Intensity = force.ToString() ?? "";
+            Intensity = force.ToString();
         }
 
         public AnotoPenData(ulong time, string penSerial, PenDataType type, string penType, string decodingStatusType, string providerType)

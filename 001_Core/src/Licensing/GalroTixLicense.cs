@@ -524,7 +524,7 @@ namespace Licensing
             {
                 if (appConfig.IsInstalled && appConfig.App != GetCurrentApplication())
                 {
-                    if (appConfig.App != 0)
+                    if (appConfig.App != GalroTixApplications.Core)
                         result.Add(new Tuple<string, string>(appConfig.ExeFile, appConfig.Title));
                 }
             }
